@@ -1,0 +1,59 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class BoulderCarriageMenuItem : BasicPlacementMenuItem
+{
+    public BoulderCarriageMenuItem() { }
+
+    public override void init()
+    {
+        base.init();
+
+        _cantSpawnOn = 101u;
+
+        if (_price == 0)
+        {
+            _price = 50;
+        }
+    }
+
+    protected override bool overEmptySpot()
+    {
+        if (!base.overEmptySpot())
+        {
+            return false;
+        }
+
+        bool spawnOn = false;
+
+        Vector2 mouseActualPos = RagInput.mouseGridActualPos;
+        Vector2 mouseGridPos = PlayState.instance.toGridCoordinates(mouseActualPos.x, mouseActualPos.y);
+
+        List<GridPiece> inhabitants = PlayState.instance.currentGridInhabitants(mouseGridPos);
+
+        foreach (GridPiece inhabitant in inhabitants)
+        {
+            if (inhabitant.hasType(GridPieceType.TRACK))
+            {
+                spawnOn = true;
+            }
+        }
+
+        return spawnOn;
+    }
+
+    protected override GridPiece itemToSpawn(float x, float y)
+    {
+        GameObject carriageObj = Instantiate(PlayState.instance.boulderCarriagePrefab) as GameObject;
+        carriageObj.transform.parent = PlayState.instance.transform;
+
+        BoulderCarriage carriage = carriageObj.GetComponent<BoulderCarriage>();
+        carriage.x = x;
+        carriage.y = y;
+        carriage.empty = false;
+        carriage.init();
+        carriage.preStart();
+
+        return carriage;
+    }
+}

@@ -1,0 +1,4 @@
+public abstract class UndoEvent
+{
+	public abstract void performUndo();
+}

@@ -1,0 +1,23 @@
+/*
+ * Serializable records for 2D Toolkit font glyphs and kerning pairs, with public fields only.
+ */
+using UnityEngine;
+using System;
+
+[Serializable]
+public class tk2dFontChar
+{
+	public Vector3 p0, p1;
+	public Vector3 uv0, uv1;
+	public bool flipped;
+	public Vector2[] gradientUv;
+	public float advance;
+	public int channel;
+}
+
+[Serializable]
+public class tk2dFontKerning
+{
+	public int c0, c1;
+	public float amount;
+}
