@@ -299,7 +299,7 @@ public class PlayState : MonoBehaviour
 	}
 
 	public void addText(string message, Vector2 gridPos, float duration, Color color) {
-		GameObject popup = Instantiate(popupText) as GameObject;
+		GameObject popup = Instantiate(this.popupText) as GameObject;
 		popup.transform.parent = transform;
 		
 		tk2dTextMesh popupMesh = popup.GetComponent<tk2dTextMesh>();
