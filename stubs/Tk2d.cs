@@ -59,6 +59,11 @@ public class tk2dButton : MonoBehaviour
 	public string buttonDownSprite = "button_down";
 	public string buttonPressedSprite = "button_up";
 
+	void Start()
+	{
+		UpdateSpriteIds();
+	}
+
 	public void UpdateSpriteIds()
 	{
 		tk2dSprite sprite = GetComponent<tk2dSprite>();
