@@ -1,0 +1,61 @@
+/*
+ * Starts the game as a new run of the example program does (fresh static state, the first scene),
+ * with saved progress of its own, and plays commands through the example's host.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class GameRun
+{
+	public readonly List<string> output = new List<string>();
+	readonly string _prefs = Path.GetTempFileName();
+
+	/// <summary>Saved progress is given as key=value pairs.</summary>
+	public GameRun(params string[] prefs)
+	{
+		List<string> lines = new List<string>();
+		foreach (string pref in prefs) lines.Add(pref.Replace('=', '\t'));
+		File.WriteAllLines(_prefs, lines);
+		Restart();
+	}
+
+	// The game's static fields as a new process starts with them.
+	static readonly Dictionary<FieldInfo, object> _fresh = new Dictionary<FieldInfo, object>();
+
+	static GameRun()
+	{
+		foreach (Type type in typeof(PlayState).Assembly.GetTypes()) {
+			if (type.ContainsGenericParameters) continue;
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				if (!f.IsLiteral && !f.IsInitOnly) _fresh[f] = f.GetValue(null);
+			}
+		}
+	}
+
+	public void Restart()
+	{
+		foreach (KeyValuePair<FieldInfo, object> field in _fresh) field.Key.SetValue(null, field.Value);
+		PlayerPrefs.path = _prefs;
+		Engine.Output = output.Add;
+		Host.Boot();
+	}
+
+	public GameRun Do(string commands)
+	{
+		foreach (string line in commands.Split('\n')) Assert.True(Host.Run(line), line);
+		return this;
+	}
+
+	public string Show() { return Host.Show(); }
+
+	public static string Data(string path) { return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", path)); }
+
+	public string Pref(string key) { return PlayerPrefs.GetString(key, null); }
+}
