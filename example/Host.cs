@@ -16,7 +16,8 @@ public static class Host
 		Engine.Reset();
 		Scenes.Register();
 		Engine.LoadFirstScene();
-		Frame();
+		// Start runs in the first frame; a scene that it loads starts in the next.
+		Wait(2);
 	}
 
 	public static void Frame()
