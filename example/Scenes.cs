@@ -199,7 +199,7 @@ public static class Scenes
 		play.poemWindow.SetActive(false);
 
 		GameObject title = Obj("titlecard");
-		Text("endlessunlockedmsg", title.transform, "Endless Mode Unlocked!");
+		Text("endlessunlockedmsg", title.transform, "Endless Mode Unlocked!").SetActive(false);
 		Text("wintext", title.transform);
 		Text("scoretext", title.transform);
 		Text("endbuttontext", Button("endbutton", go, "endButtonPressed", title.transform).transform);

@@ -11,7 +11,7 @@ public class tk2dSprite : MonoBehaviour
 {
 	static List<string> _names = new List<string>();
 
-	public int spriteId;
+	public int spriteId = -1;
 	public Vector3 scale = Vector3.one;
 
 	public int GetSpriteIdByName(string name)

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -15,10 +16,15 @@ public class GameRun
 {
 	public readonly List<string> output = new List<string>();
 	readonly string _prefs = Path.GetTempFileName();
+	readonly Action _setup;
 
 	/// <summary>Saved progress is given as key=value pairs.</summary>
-	public GameRun(params string[] prefs)
+	public GameRun(params string[] prefs) : this(null, prefs) { }
+
+	/// <summary>setup changes the game's static state before each start.</summary>
+	public GameRun(Action setup, params string[] prefs)
 	{
+		_setup = setup;
 		List<string> lines = new List<string>();
 		foreach (string pref in prefs) lines.Add(pref.Replace('=', '\t'));
 		File.WriteAllLines(_prefs, lines);
@@ -42,6 +48,7 @@ public class GameRun
 	public void Restart()
 	{
 		foreach (KeyValuePair<FieldInfo, object> field in _fresh) field.Key.SetValue(null, field.Value);
+		if (_setup != null) _setup();
 		PlayerPrefs.path = _prefs;
 		Engine.Output = output.Add;
 		Host.Boot();
@@ -54,6 +61,24 @@ public class GameRun
 	}
 
 	public string Show() { return Host.Show(); }
+
+	/// <summary>Opens a level of the tests' own (data/levels) as the only puzzle level.</summary>
+	public GameRun Level(string name)
+	{
+		PlayState._levelList = new string[] { name };
+		return Do("click puzzlebutton\nclick level1");
+	}
+
+	public string[] Buttons()
+	{
+		return Show().Split('\n').First(l => l.StartsWith("buttons: ")).Substring(9).Split(' ');
+	}
+
+	/// <summary>The grid's rows, top row first, without their numbers.</summary>
+	public string[] Grid()
+	{
+		return Show().Split('\n').Where(l => l.Length > 3 && char.IsDigit(l[1]) && l[2] == ' ').Select(l => l.Substring(3)).ToArray();
+	}
 
 	public static string Data(string path) { return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", path)); }
 
