@@ -656,7 +656,7 @@ public class ContinuousTrackMenuItem : TouchMenuItem
                 case (uint) Direction.TOP:
                     if ((_direction == TrackDirection.VERTICAL) ||
                         (_direction == TrackDirection.SOUTHEAST) ||
-                        (_direction == TrackDirection.NORTHWEST))
+                        (_direction == TrackDirection.SOUTHWEST))
                     {
                         return true;
                     }

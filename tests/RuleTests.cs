@@ -40,6 +40,13 @@ public class RuleTests
 		Assert.Equal((int)TrackDirection.NORTHEAST + 9, corner.GetComponent<tk2dSprite>().spriteId);
 	}
 
+	[Fact]
+	public void TheTrackToolTurnsAPieceTowardsTheTrackAboveIt()
+	{
+		GameRun game = new GameRun().Level("t-join").Do("drag 3 0 4 0");
+		Assert.Equal(new string[] { ".....d", "...7..", "...L-." }, game.Grid());
+	}
+
 	static List<PieceType>[,] Cells()
 	{
 		List<PieceType>[,] cells = new List<PieceType>[3, 3];
