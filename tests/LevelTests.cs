@@ -13,7 +13,8 @@ public class LevelTests
 			game.Do(GameRun.Data("solutions/" + level + ".txt"));
 			string screen = game.Show();
 			Assert.True(screen.Contains("text endbuttontext: Next Level"), level + "\n" + screen);
-			Assert.Matches("text wintext: (Dastardly|Villanous|Wretched)", screen);
+			// The win that unlocks endless mode says so in place of the win text.
+			Assert.Matches("text (wintext: (Dastardly|Villanous|Wretched)|endlessunlockedmsg: Endless Mode Unlocked!)", screen);
 			game.Do("click endbutton");
 		}
 		Assert.Contains("scene: FinalScene", game.Show());
