@@ -185,7 +185,9 @@ namespace UnityEngine
 			try {
 				m.Invoke(target, null);
 			} catch (TargetInvocationException e) {
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				// As in the engine, an exception ends only the call it was thrown in, and is logged.
+				Exception inner = e.InnerException;
+				Output("exception: " + inner.GetType().Name + ": " + inner.Message + " " + inner.StackTrace.Split('\n')[0].Trim());
 			}
 			return true;
 		}

@@ -57,6 +57,7 @@ public class GameRun
 	public GameRun Do(string commands)
 	{
 		foreach (string line in commands.Split('\n')) Assert.True(Host.Run(line), line);
+		Assert.DoesNotContain(output, l => l.StartsWith("exception: "));
 		return this;
 	}
 
