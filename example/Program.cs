@@ -12,7 +12,11 @@ public static class Program
 		Host.Boot();
 		string line;
 		while (!Engine.quit && (line = Console.ReadLine()) != null) {
-			if (!Host.Run(line)) Console.WriteLine("unknown command: " + line);
+			try {
+				if (!Host.Run(line)) Console.WriteLine("unknown command: " + line);
+			} catch (ArgumentException e) {
+				Console.WriteLine(e.Message);
+			}
 		}
 		if (Engine.quit) Console.WriteLine("quit");
 		return 0;
