@@ -45,7 +45,7 @@ public static class Host
 		int[] numbers = words.Skip(1).Select(w => int.TryParse(w, out int n) ? n : 1).ToArray();
 		switch (words[0]) {
 			case "click": Click(words[1], words.Length > 2 ? numbers[1] : 1); return true;
-			case "tap": Drag(numbers); return true;
+			case "tap":
 			case "drag": Drag(numbers); return true;
 			case "wait": Wait(numbers[0]); return true;
 			case "key":

@@ -201,7 +201,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public IEnumerable<Transform> Children() { return children.ToArray(); }
 	}
 }
