@@ -70,8 +70,7 @@ public static class Host
 
 	static Vector3 CellOnScreen(int x, int y)
 	{
-		Vector3 grid = PlayState.instance.transform.position;
-		return new Vector3(grid.x + x * 44 + 22, grid.y + y * 44 + 22, 0);
+		return PlayState.instance.transform.position + (Vector3)PlayState.instance.toActualCoordinates(new Vector2(x, y));
 	}
 
 	/// <summary>Button 0 goes down over the first cell and is held through each cell in a straight

@@ -27,13 +27,13 @@ public class GridPiece : MonoBehaviour {
 	public const uint PERMANENT = 4096u;
 
 	public static class TYPES {
-		public const uint TRAIN = 1u;
-		public const uint TRACK = 2u;
-		public const uint OBSTACLE = 4u;
+		public const uint TRAIN = TRAIN_TYPE;
+		public const uint TRACK = TRACK_TYPE;
+		public const uint OBSTACLE = ROCK_TYPE;
 		public const uint DANGER = TRAIN | OBSTACLE;
-		public const uint FIRE = 8u;
+		public const uint FIRE = EXPLOSION_TYPE;
 		public const uint PASSENGER = 32u;
-		public const uint ANIMAL = 64u;
+		public const uint ANIMAL = VILLAIN_TYPE;
 		public const uint CARRIAGE = 128u;
 		public const uint BOULDER = 256u;
 		public const uint DYNAMITE = 1024u;

@@ -5,10 +5,10 @@
  */
 public enum PieceType {
 	EMPTY_TYPE = 0,
-	Track = 2,
-	Obstacle = 4,
-	Damsel = 32,
-	PlaceOverWithTracks = 256,
+	Track = (int)GridPiece.TRACK_TYPE,
+	Obstacle = (int)GridPiece.ROCK_TYPE,
+	Damsel = (int)GridPiece.DAMSEL,
+	PlaceOverWithTracks = (int)GridPiece.TYPES.BOULDER,
 	TRAIN_TYPE = 1000,
 	RIGHT_TRAIN_TYPE,
 	DOWN_TRAIN_TYPE,

@@ -66,14 +66,18 @@ public class tk2dButton : MonoBehaviour
 
 	public void UpdateSpriteIds()
 	{
-		tk2dSprite sprite = GetComponent<tk2dSprite>();
-		if (sprite != null) sprite.spriteId = sprite.GetSpriteIdByName(buttonUpSprite);
+		showSprite(buttonUpSprite);
 	}
 
 	void OnMouseDown()
 	{
+		showSprite(buttonPressedSprite);
+	}
+
+	void showSprite(string name)
+	{
 		tk2dSprite sprite = GetComponent<tk2dSprite>();
-		if (sprite != null) sprite.spriteId = sprite.GetSpriteIdByName(buttonPressedSprite);
+		if (sprite != null) sprite.spriteId = sprite.GetSpriteIdByName(name);
 	}
 
 	void OnMouseUp()

@@ -83,5 +83,8 @@ public class GameRun
 
 	public static string Data(string path) { return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", path)); }
 
+	/// <summary>Saved progress with the first count levels completed.</summary>
+	public static string Completed(int count) { return "completedLevels=" + string.Join(",", Enumerable.Range(0, count)); }
+
 	public string Pref(string key) { return PlayerPrefs.GetString(key, null); }
 }

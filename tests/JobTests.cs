@@ -4,8 +4,6 @@ using Xunit;
 
 public class JobTests
 {
-	static string Completed(int count) { return "completedLevels=" + string.Join(",", Enumerable.Range(0, count)); }
-
 	static string Level1 = "click puzzlebutton\nclick level1\nclick poemdonebutton\ntap 0 0";
 
 	[Fact]
@@ -16,7 +14,7 @@ public class JobTests
 		Assert.Contains("endlessbutton(locked)", fresh);
 		Assert.DoesNotContain("deletebutton", fresh);
 
-		string open = new GameRun(Completed(20), "highScore=7").Show();
+		string open = new GameRun(GameRun.Completed(20), "highScore=7").Show();
 		Assert.Contains("text endlessbuttontext: Endless Mode / (Best Score: 7)", open);
 		Assert.Contains("deletebutton", open);
 	}
@@ -33,7 +31,7 @@ public class JobTests
 	[Fact]
 	public void DeleteSavesClearsProgressOnYesAndKeepsItOnNo()
 	{
-		GameRun game = new GameRun(Completed(3)).Do("click deletebutton\nclick nobutton");
+		GameRun game = new GameRun(GameRun.Completed(3)).Do("click deletebutton\nclick nobutton");
 		Assert.Equal("0,1,2", game.Pref("completedLevels"));
 		game.Do("click deletebutton\nclick yesbutton");
 		Assert.Null(game.Pref("completedLevels"));
@@ -52,7 +50,7 @@ public class JobTests
 		Assert.Equal("sound: locked", game.output.Last());
 		Assert.Contains("scene: LevelSelectScene", game.Show());
 		Assert.Contains("scene: MainMenuScene", game.Do("click backbutton").Show());
-		Assert.Contains("finalbutton", new GameRun(Completed(50)).Do("click puzzlebutton").Buttons());
+		Assert.Contains("finalbutton", new GameRun(GameRun.Completed(50)).Do("click puzzlebutton").Buttons());
 	}
 
 	[Fact]
@@ -225,7 +223,7 @@ public class JobTests
 		GameRun game = new GameRun().Do("click endlessbutton");
 		Assert.Equal("sound: locked", game.output.Last());
 
-		game = new GameRun(Completed(20)).Do("click endlessbutton");
+		game = new GameRun(GameRun.Completed(20)).Do("click endlessbutton");
 		string start = game.Show();
 		Assert.Contains("text moneytext: $3000\ntext timetext: 40\ntext leveltext: Endless\ntext resetbuttontext: Skip / ($700)", start);
 		game.Do("click resetbutton");
@@ -249,7 +247,7 @@ public class JobTests
 
 		// A villain counts four more than a damsel; a lost run saves the best score and queues it for the leaderboard.
 		game = new GameRun(() => PlayState._procLevelList = new string[][] { new string[] { "t-procscore" }, new string[] { "t-proclose" } },
-			Completed(20), "procGameInProgress=1", "currentMoney=500", "currentScore=2", "currentSeed=5");
+			GameRun.Completed(20), "procGameInProgress=1", "currentMoney=500", "currentScore=2", "currentSeed=5");
 		game.Do("click playbutton\nwait 60");
 		Assert.Contains("text scoretext: Current Score: 7 / Best Score: 0", game.Show());
 		game.Do("click endbutton\nwait 2\nclick playbutton\nwait 60");
@@ -262,7 +260,7 @@ public class JobTests
 	[Fact]
 	public void TheFinalSceneShowsTheFinalPoemAndReturns()
 	{
-		GameRun game = new GameRun(Completed(50)).Do("click puzzlebutton\nclick finalbutton");
+		GameRun game = new GameRun(GameRun.Completed(50)).Do("click puzzlebutton\nclick finalbutton");
 		Assert.Contains("text poemtext: " + Poems.getPoem("Final").Split('\n')[0], game.Show());
 		Assert.Contains("scene: LevelSelectScene", game.Do("click returnbutton").Show());
 	}

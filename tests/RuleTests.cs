@@ -106,7 +106,7 @@ public class RuleTests
 	public void EndlessMenusOfferTheThreeCarriagesAsOneItem()
 	{
 		GameRun game = new GameRun(() => PlayState._procLevelList = new string[][] { new string[] { "t-proccarriage" } },
-			"completedLevels=" + string.Join(",", Enumerable.Range(0, 20)));
+			GameRun.Completed(20));
 		Assert.Contains("items: *track $50 emptycarriage $50 dynamite $200", game.Do("click endlessbutton\nwait 1").Show());
 	}
 
