@@ -199,7 +199,7 @@ public class BasicPlacementMenuItem : TouchMenuItem
                 case (uint) Direction.TOP:
                     if ((_direction == TrackDirection.VERTICAL) ||
                         (_direction == TrackDirection.SOUTHEAST) ||
-                        (_direction == TrackDirection.NORTHWEST))
+                        (_direction == TrackDirection.SOUTHWEST))
                     {
                         return true;
                     }

@@ -696,7 +696,7 @@ public class PlayState : MonoBehaviour
 					}
 				}
 				// Lose By Turns Out
-				if (_turnsLeft <= 0) {
+				if (_turnsLeft <= 0 && _currentState == GameState.RUN_STATE) {
 					loseLevel("Time Out!");
 				}				
 			}

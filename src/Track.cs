@@ -129,10 +129,6 @@ public class Track : GridPiece {
 		// The overlay copies the final id so it always matches the base sprite.
 		if (_overlay != null) {
 			_overlay.spriteId = _sprite.spriteId;
-		    if (!paused) {
-		        Destroy(_overlay.gameObject);
-                _overlay = null;
-			}
 		}
     }
 

@@ -80,6 +80,13 @@ public class JobTests
 		Assert.Contains("text moneytext: $0", game.Show());
 		Assert.Contains("text popuptext: $50", game.Show());
 		Assert.Contains("sound: nopesound", game.output);
+
+		// A track's overlay lasts past the next frame while the train runs.
+		Track track = Engine.Objects().Select(o => o.GetComponent<Track>()).First(t => t != null);
+		game.Do("click playbutton");
+		Assert.True(track.activateOverlay());
+		game.Do("wait 1");
+		Assert.False(track.activateOverlay());
 	}
 
 	[Fact]
@@ -196,6 +203,11 @@ public class JobTests
 		Assert.Equal("0", game.Pref("completedLevels"));
 		Assert.Contains("text endbuttontext: Next Level", game.Show());
 		Assert.Contains("text leveltext: Level 2", game.Do("click endbutton").Show());
+
+		// A win on the last turn stands.
+		game = new GameRun().Do(Level1 + "\ndrag 2 2 6 2");
+		PlayState.instance.turnsLeft = 8;
+		Won(game.Do("click playbutton\nwait 80"));
 	}
 
 	[Fact]
