@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class BasicPlacementMenuItem : TouchMenuItem
 {
     protected bool _quantifiable;
-    protected uint _cantSpawnOn = 36u;
+    protected uint _cantSpawnOn = GridPiece.TYPES.OBSTACLE | GridPiece.TYPES.PASSENGER;
 
     public BasicPlacementMenuItem() { }
 

@@ -8,7 +8,7 @@ public class BigDynamiteMenuItem : BasicPlacementMenuItem
     {
         base.Start();
 
-        _cantSpawnOn = 100u;
+        _cantSpawnOn = GridPiece.TYPES.OBSTACLE | GridPiece.TYPES.PASSENGER | GridPiece.TYPES.ANIMAL;
 
         if (_price == 0)
         {

@@ -9,7 +9,7 @@ public class CarriageMenuItem : BasicPlacementMenuItem
     {
         base.init();
 
-        _cantSpawnOn = 101u;
+        _cantSpawnOn = GridPiece.TYPES.DANGER | GridPiece.TYPES.PASSENGER | GridPiece.TYPES.ANIMAL;
 
         if (_price == 0)
         {

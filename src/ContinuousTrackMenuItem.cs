@@ -68,7 +68,7 @@ public class ContinuousTrackMenuItem : TouchMenuItem
 
             foreach (GridPiece inhabitant in inhabitants)
             {
-                if (inhabitant.hasType(4u) && !inhabitant.hasType(256u))
+                if (inhabitant.hasType((uint) PieceType.Obstacle) && !inhabitant.hasType((uint) PieceType.PlaceOverWithTracks))
                 {
                     canBuildHere = false;
                 }

@@ -4,7 +4,7 @@ public class DynamiteCarriageMenuItem : BasicPlacementMenuItem {
 	public override void Start() {
 		base.Start();
 		
-		_cantSpawnOn = 37u;
+		_cantSpawnOn = GridPiece.TYPES.DANGER | GridPiece.TYPES.PASSENGER;
 		if(_price == 0) {
 			_price = 200;	
 		}

@@ -4,7 +4,7 @@ public class DynamiteMenuItem : BasicPlacementMenuItem {
 	public override void Start() {
 		base.Start();
 		
-		_cantSpawnOn = 1120u;
+		_cantSpawnOn = GridPiece.TYPES.DYNAMITE | GridPiece.TYPES.PASSENGER | GridPiece.TYPES.ANIMAL;
 		if(_price == 0) {
 			_price = 200;	
 		}

@@ -5,7 +5,7 @@ public class EmptyCarriageMenuItem : BasicPlacementMenuItem {
 	public override void init () {
 		base.init ();
 		
-		_cantSpawnOn = 101u;
+		_cantSpawnOn = GridPiece.TYPES.DANGER | GridPiece.TYPES.PASSENGER | GridPiece.TYPES.ANIMAL;
 		if(_price == 0) {
 			_price = 50;	
 		}		

@@ -4,7 +4,7 @@ public class GreenLightMenuItem : BasicPlacementMenuItem {
 	public override void Start() {
 		base.Start();
 		
-		_cantSpawnOn = 103u;
+		_cantSpawnOn = GridPiece.TYPES.DANGER | GridPiece.TYPES.TRACK | GridPiece.TYPES.PASSENGER | GridPiece.TYPES.ANIMAL;
 		if(_price == 0) {
 			_price = 50;	
 		}						

@@ -14,7 +14,7 @@ public class Stoplight : GridPiece
 	}
 
 	public override void init () {
-		_type = 516u;
+		_type = LIGHT_TYPE | ROCK_TYPE;
 
 		base.init();
 

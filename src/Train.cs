@@ -171,22 +171,22 @@ public class Train : GridPiece
         
 		_isOffRail = !hasTrack;
 
-        bool lightRed = true;
+        bool noRedLight = true;
         _canMove = true;
 
 		// check stoplights
 		Vector2[] lights = new Vector2[]{pointFromDir(_gridPos, NORTH), pointFromDir(_gridPos, EAST), pointFromDir(_gridPos, DOWN), pointFromDir(_gridPos, WEST)};
-		// A red stoplight in any neighbouring cell clears lightRed. That stops the train for this
+		// A red stoplight in any neighbouring cell clears noRedLight. That stops the train for this
 		// turn and clears its off-rail flag, so it neither moves nor counts toward derailing.
 		foreach (Vector2 lightPos in lights) {
 			List<GridPiece> lightCheck = PlayState.instance.currentGridInhabitants(lightPos);
 			foreach (GridPiece gp in lightCheck){
 				if (gp.hasType(LIGHT_TYPE) && (gp as Stoplight).redLight){
-					lightRed = false;
+					noRedLight = false;
 				}
 			}
 		}
-        if (!lightRed)
+        if (!noRedLight)
         {
             _canMove = false;
 			_isOffRail = false;
@@ -207,13 +207,13 @@ public class Train : GridPiece
 		}
 
 		// Leaving the grid is fatal. Otherwise the next cell is claimed, and the train also dies
-		// if a piece there matching the 257u mask is heading into this cell.
+		// if a train or boulder there is heading into this cell.
 		if (PlayState.instance.inGrid(nextPoint)) {
 			_nextPoint = nextPoint;
             
 			List<GridPiece> nextPointInhabitants = PlayState.instance.currentGridInhabitants(_nextPoint);
 			foreach (GridPiece gp in nextPointInhabitants) {
-				if (gp.hasType(257u) && gp.nextPoint == _gridPos) {
+				if (gp.hasType(TRAIN_TYPE | TYPES.BOULDER) && gp.nextPoint == _gridPos) {
 					die();
 				}
 			}
@@ -288,8 +288,7 @@ public class Train : GridPiece
 				if (_dir == WEST || _dir == EAST) {
 					return;
 				}
-				List<uint> possibleDirs;
-				possibleDirs = new List<uint>{EAST, WEST};
+				List<uint> possibleDirs = new List<uint>{EAST, WEST};
 				_dir = possibleDirs[Mathf.FloorToInt (Random.value * possibleDirs.Count)];
 				return;
 			case TrackDirection.VERTICAL:

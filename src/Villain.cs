@@ -55,13 +55,12 @@ public class Villain : Damsel
 
     public override void performTurn(List<GridPiece>[][] claimedGrid)
     {
-        // Checks every piece on the villain's own tile. Pieces matching type 16 are killed, with a
-        // red "$x" label and a laugh that is not restarted if already playing. A piece matching
-        // type 5 kills the villain itself.
+        // Checks every piece on the villain's own tile. Money is killed, with a red "$x" label and
+        // a laugh that is not restarted if already playing. A danger kills the villain itself.
         List<GridPiece> pieces = PlayState.instance.currentGridInhabitants(_gridPos);
         foreach (var piece in pieces)
         {
-            if (piece.hasType(16u))
+            if (piece.hasType(MONEY_TYPE))
             {
                 piece.die();
 
@@ -72,7 +71,7 @@ public class Villain : Damsel
                 }
             }
 
-            if (piece.hasType(5u))
+            if (piece.hasType(TYPES.DANGER))
             {
                 die();
             }
@@ -111,15 +110,15 @@ public class Villain : Damsel
                             PlayState.instance.performPieceTurn(piece, claimedGrid);
                         }
                         // A piece is moving towards us, let's re-evaluate our choice
-                        if (piece.hasType(5u) && piece.nextPoint == _gridPos)
+                        if (piece.hasType(TYPES.DANGER) && piece.nextPoint == _gridPos)
                         {
                             shouldReList = true;
                         }
-                        if (piece.hasType(64u))
+                        if (piece.hasType(VILLAIN_TYPE))
                         {
                             shouldReList = true;
                         }
-                        if (piece.hasType(32u))
+                        if (piece.hasType(TYPES.PASSENGER))
                         {
                             var damselPiece = piece as Damsel;
 
@@ -214,12 +213,11 @@ public class Villain : Damsel
     }
 
     /// <summary>
-    /// Scores a candidate tile. It gets -1 per piece matching type 2 and +3 per piece matching type
-    /// 16, plus 1 if it shares a row or column with the villain. Each in-grid neighbour then adds 1
-    /// if it holds a type 16 piece and 1 if it is enterable, or subtracts 1 if it is unenterable
-    /// and held by a matching claimer. Example: an orthogonal tile with one type 16 piece, five
-    /// enterable neighbours and one neighbour blocked by a type 65 claimer scores 3 + 1 + 5 - 1 =
-    /// 8.
+    /// Scores a candidate tile. It gets -1 per track piece and +3 per money piece, plus 1 if it
+    /// shares a row or column with the villain. Each in-grid neighbour then adds 1 if it holds money
+    /// and 1 if it is enterable, or subtracts 1 if it is unenterable and held by a matching claimer.
+    /// Example: an orthogonal tile with one money piece, five enterable neighbours and one
+    /// neighbour blocked by a train claimer scores 3 + 1 + 5 - 1 = 8.
     /// </summary>
     protected int pointScore(Vector2 point, List<GridPiece>[][] claimedGrid)
     {
@@ -228,11 +226,11 @@ public class Villain : Damsel
         List<GridPiece> pieces = PlayState.instance.currentGridInhabitants(point);
         foreach (var piece in pieces)
         {
-            if (piece.hasType(2u))
+            if (piece.hasType(TYPES.TRACK))
             {
                 score -= 1;
             }
-            if (piece.hasType(16u))
+            if (piece.hasType(MONEY_TYPE))
             {
                 score += 3;
             }
@@ -260,15 +258,15 @@ public class Villain : Damsel
                     continue;
                 }
 
-                bool draggedData = false;
+                bool holdsMoney = false;
                 foreach (GridPiece piece in PlayState.instance.currentGridInhabitants(tmpPoint))
                 {
-                    if (piece.hasType(16u))
+                    if (piece.hasType(MONEY_TYPE))
                     {
-                        draggedData = true;
+                        holdsMoney = true;
                     }
                 }
-                if (draggedData)
+                if (holdsMoney)
                 {
                     score++;
                 }
@@ -280,26 +278,26 @@ public class Villain : Damsel
                 else
                 {
                     // Any number of matching claimers on one tile cost only one point.
-                    bool bet = false;
+                    bool hasMatchingClaimer = false;
                     List<GridPiece> claimers = claimedGrid[(int)tmpPoint.x][(int)tmpPoint.y];
                     foreach (var claimer in claimers)
                     {
-                        if (claimer.hasType(65u))
+                        if (claimer.hasType(TYPES.TRAIN | VILLAIN_TYPE))
                         {
-                            bet = true;
+                            hasMatchingClaimer = true;
                         }
 
-                        // The type 256 test applies only to neighbours whose c is greater than
+                        // The boulder test applies only to neighbours whose c is greater than
                         // point.y.
                         if (c > point.y)
                         {
-                            if (claimer.hasType(256u))
+                            if (claimer.hasType(TYPES.BOULDER))
                             {
-                                bet = true;
+                                hasMatchingClaimer = true;
                             }
                         }
                     }
-                    if (bet)
+                    if (hasMatchingClaimer)
                     {
                         score--;
                     }
@@ -311,8 +309,8 @@ public class Villain : Damsel
     }
 
     /// <summary>
-    /// The villain may share a tile with itself and with any claimer except those matching type
-    /// 101.
+    /// The villain may share a tile with itself and with any claimer except dangers, villains and
+    /// damsels.
     /// </summary>
     protected override bool canOverlapWithClaimer(GridPiece claimer)
     {
@@ -320,7 +318,7 @@ public class Villain : Damsel
         {
             return true;
         }
-        if (claimer.hasType(101u))
+        if (claimer.hasType(TYPES.DANGER | TYPES.ANIMAL | TYPES.PASSENGER))
         {
             return false;
         }
