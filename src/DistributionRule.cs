@@ -50,8 +50,8 @@ public class DistributionRule{
         
         foreach(XmlElement distElem in doc.GetElementsByTagName("dist")){
             foreach(XmlElement sourceElem in distElem.GetElementsByTagName("source")){
-                int x = int.Parse(sourceElem.GetAttribute("x")) / 32;
-                int y = int.Parse(sourceElem.GetAttribute("y")) / 32;
+                int x = int.Parse(sourceElem.GetAttribute("x")) / Level.TILE_SIZE;
+                int y = int.Parse(sourceElem.GetAttribute("y")) / Level.TILE_SIZE;
                 sourcePos = new Vector2(x, y);
                 
                 _itemName = sourceElem.GetAttribute("type");
@@ -68,8 +68,8 @@ public class DistributionRule{
                 
                 PieceType itemType = Level.typeFromName(elemName);
                 
-                int x = int.Parse(childElem.GetAttribute("x")) / 32;
-                int y = int.Parse(childElem.GetAttribute("y")) / 32;
+                int x = int.Parse(childElem.GetAttribute("x")) / Level.TILE_SIZE;
+                int y = int.Parse(childElem.GetAttribute("y")) / Level.TILE_SIZE;
                 int quantity = int.Parse(childElem.GetAttribute("quantity"));
                 
                 int relX = x - (int)sourcePos.x;
@@ -109,16 +109,16 @@ public class DistributionRule{
                 
                 // Counts how many pieces of the change's type the cell holds, so removal never
                 // asks for more than exist.
-                int currentIndex = 0;
+                int matchingCount = 0;
                 foreach(PieceType piece in pieceTypeList){
                     if(piece == change.itemType){
-                        currentIndex++;
+                        matchingCount++;
                     }
                 }
                 
                 // Example: a change of -3 on a cell holding two of the type removes just two.
-                if(currentIndex-distQuantity < 0){
-                    distQuantity = currentIndex;
+                if(matchingCount-distQuantity < 0){
+                    distQuantity = matchingCount;
                 }
                 
                 if(distQuantity > 0){

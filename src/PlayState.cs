@@ -425,14 +425,14 @@ public class PlayState : MonoBehaviour
 		
 		RagSaveData.updateProcGame(procModeMoney, procModeScore, currentLevelIndex, procModeSeed);
 		
-		string pllElement;
+		string procLevelName;
 		if (currentLevelIndex < _procLevelList.Length) {
-			pllElement = Globals.getRandom(_procLevelList[currentLevelIndex]);
+			procLevelName = Globals.getRandom(_procLevelList[currentLevelIndex]);
 		} else {
-			pllElement = Globals.getRandom(procLevelEndList[currentLevelIndex%procLevelEndList.Length]);
+			procLevelName = Globals.getRandom(procLevelEndList[currentLevelIndex%procLevelEndList.Length]);
 		}
 		
-		return new ProcLevel(String.Format("proclevels/{0}", pllElement));
+		return new ProcLevel(String.Format("proclevels/{0}", procLevelName));
 	}
 	
 	// Set up all the UI, when they have yet to be given a position
@@ -558,8 +558,8 @@ public class PlayState : MonoBehaviour
 		
 		if (procMode && (currentLevelIndex % 5) == 0) {
 			if (RagMusicControl.musicActive && !OBJCPlugin.IsMusicPlaying()) {
-				int kindOfThingList = ((currentLevelIndex)/5)%stageMusicClips.Length;
-				_audioSource.clip = stageMusicClips[kindOfThingList];
+				int musicIndex = ((currentLevelIndex)/5)%stageMusicClips.Length;
+				_audioSource.clip = stageMusicClips[musicIndex];
 				_audioSource.Play();
 			}
 		}
@@ -684,13 +684,13 @@ public class PlayState : MonoBehaviour
 				// Lose By Money
 				if (hadDamsel && !anybodyDied && !hasDynamitePiece && !hadMoney && !hasMovingPiece) {
 					if (!procMode || money < 700) {
-						bool isBankrupt = false;
+						bool canStillWin = false;
 						foreach (TouchMenuItem item in _menuItems) {
 							if (item.canStillWin()) {
-								isBankrupt = true;
+								canStillWin = true;
 							}
 						}
-						if (!isBankrupt) {
+						if (!canStillWin) {
 							loseLevel("Bankrupt!");
 						}
 					}

@@ -53,7 +53,7 @@ public class RagGameCenter{
 		}
 		
 		if (Social.localUser.authenticated){
-			Social.ReportScore((long)score, "Endless", processPostScore(score));
+			Social.ReportScore(score, "Endless", processPostScore(score));
 		}
 	} 
 	

@@ -35,10 +35,10 @@ public class RagInput : MonoBehaviour {
 	}
 	
 	public static Vector2 mouseGridActualPos{ get {
-	    Vector2 newCagedMousePos = tk2dCamera.inst.mainCamera.ScreenToWorldPoint( mousePosition );
+	    Vector2 worldMousePos = tk2dCamera.inst.mainCamera.ScreenToWorldPoint( mousePosition );
 		// Undoes PlayState's translation and scale. For example, world x 300 with the PlayState at
 		// x 100 and scale 2 gives 100.
-		return new Vector2((newCagedMousePos.x - PlayState.instance.transform.position.x)/PlayState.instance.transform.localScale.x, (newCagedMousePos.y - PlayState.instance.transform.position.y)/PlayState.instance.transform.localScale.y);
+		return new Vector2((worldMousePos.x - PlayState.instance.transform.position.x)/PlayState.instance.transform.localScale.x, (worldMousePos.y - PlayState.instance.transform.position.y)/PlayState.instance.transform.localScale.y);
 	}}
 	
 	public static bool MouseOnGrid{ get {

@@ -44,16 +44,16 @@ public class RagSaveData {
 	public static void loadUnpostedScores(){
 		if (_unpostedScores == null){
 			// hasn't been parsed yet
-			string completedLevels = PlayerPrefs.GetString("unpostedScores", string.Empty);
-			if (completedLevels == null || completedLevels == string.Empty){
+			string unpostedScores = PlayerPrefs.GetString("unpostedScores", string.Empty);
+			if (unpostedScores == null || unpostedScores == string.Empty){
 				_unpostedScores = new List<int>();
 			} else {
 				_unpostedScores = new List<int>();
-				string[] scores = completedLevels.Split(',');
-				foreach (string levelStr in scores){
-					int levelIndex;
-					if (int.TryParse(levelStr, out levelIndex)){
-						_unpostedScores.Add(levelIndex);
+				string[] scores = unpostedScores.Split(',');
+				foreach (string scoreStr in scores){
+					int score;
+					if (int.TryParse(scoreStr, out score)){
+						_unpostedScores.Add(score);
 					}
 				}
 			}
@@ -65,14 +65,14 @@ public class RagSaveData {
 		// as an empty list.
 		loadUnpostedScores();
 		
-		string[] completedLevelsArray = new string[_unpostedScores.Count];
+		string[] unpostedScoresArray = new string[_unpostedScores.Count];
 		int i = 0;
-		foreach (int scoreInd in _unpostedScores){
-			completedLevelsArray[i] = scoreInd.ToString();
+		foreach (int score in _unpostedScores){
+			unpostedScoresArray[i] = score.ToString();
 			i += 1;
 		}
-		string completedLevelsStr = String.Join(",", completedLevelsArray);
-		PlayerPrefs.SetString("unpostedScores", completedLevelsStr);
+		string unpostedScoresStr = String.Join(",", unpostedScoresArray);
+		PlayerPrefs.SetString("unpostedScores", unpostedScoresStr);
 		PlayerPrefs.Save();
 	}
 	
@@ -234,7 +234,7 @@ public class RagSaveData {
 	}
 	
 	public static bool isEndlessUnlocked(){
-		return getCompletedLevels().Count >= 20;
+		return getCompletedLevels().Count >= MainMenuState.ENDLESS_UNLOCK_LEVELS;
 	}
 
 	public static void postAllScores(){

@@ -34,9 +34,9 @@ public class Switch : GridPiece
 		bool hasTrain = false;
 		bool hasLastSwitcher = false;
 		GridPiece trainHere = null;
-		Vector2[] directions = new Vector2[] { pointFromDir(_gridPos, NORTH), pointFromDir(_gridPos, EAST), pointFromDir(_gridPos, DOWN), pointFromDir(_gridPos, WEST)};
-		foreach (Vector2 dir in directions){
-			List<GridPiece> inhabitants = PlayState.instance.currentGridInhabitants(dir);
+		Vector2[] neighbours = new Vector2[] { pointFromDir(_gridPos, NORTH), pointFromDir(_gridPos, EAST), pointFromDir(_gridPos, DOWN), pointFromDir(_gridPos, WEST)};
+		foreach (Vector2 neighbour in neighbours){
+			List<GridPiece> inhabitants = PlayState.instance.currentGridInhabitants(neighbour);
 			foreach(GridPiece gp in inhabitants){
 				if (gp == _lastSwitcher){
 					hasLastSwitcher = true;
