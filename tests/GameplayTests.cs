@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobTests
+public class GameplayTests
 {
 	static string Level1 = "click puzzlebutton\nclick level1\nclick poemdonebutton\ntap 0 0";
 
