@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class DelayedTrackMenuItem : TouchMenuItem {
-	private const uint DIR_NORTH = 256u;
-	private const uint DIR_EAST = 16u;
-	private const uint DIR_SOUTH = 4096u;
-	private const uint DIR_WEST = 1u;
+	private const uint DIR_NORTH = GridPiece.NORTH;
+	private const uint DIR_EAST = GridPiece.EAST;
+	private const uint DIR_SOUTH = GridPiece.SOUTH;
+	private const uint DIR_WEST = GridPiece.WEST;
 	
 	private Track _lastTrack = null;
 	private Vector2 _lastPoint = new Vector2();
